@@ -159,18 +159,17 @@ namespace SystemDao
                         // The root row is added before its children, so every parent comes first
                         // in the output.
                         dtTree.Rows.Add(row.ItemArray);
-                        BindChild(dtSource, ref dtTree, row["GUID"].ToString(), ref level,perfix);
+                        BindChild(dtSource, ref dtTree, row["GUID"].ToString(), level,perfix);
                     }
                 }
             }
             return dtTree;                                 
         }
         /// <summary>
-        /// level is passed by ref and is never shortened, so the indentation keeps growing across
-        /// siblings as well as with depth. Deeper calls always use "--", whatever prefix the caller
-        /// passed.
+        /// Adds the children of parentID, each followed by its own children, indented with one
+        /// prefix more than their parent's level.
         /// </summary>
-        private void BindChild(DataTable dtall, ref DataTable dtTree, string parentID, ref string level,string perfix="--")
+        private void BindChild(DataTable dtall, ref DataTable dtTree, string parentID, string level,string perfix="--")
         {
             DataView dvSource = new DataView(dtall);
             dvSource.RowFilter = "ParentID='" + parentID + "'";
@@ -184,7 +183,7 @@ namespace SystemDao
                 // unprefixed.
                 row["ModuleName"] = level + row["ModuleName"].ToString();
                 dtTree.Rows.Add(row.ItemArray);
-                BindChild(dtall, ref dtTree, row["GUID"].ToString(), ref level, "--");
+                BindChild(dtall, ref dtTree, row["GUID"].ToString(), level, perfix);
             }            
         }
 
@@ -290,10 +289,9 @@ namespace SystemDao
                 string num = row["ModuleNumber"].ToString();
                 // Rebuilds a descendant's number by swapping its leading pnumber.Length characters
                 // for the new parent number, so a parent renumbered from 0102 to 0305 turns child
-                // 010203 into 030503. string.Replace swaps every occurrence of that prefix text,
-                // not just the leading one, and Substring throws when a child number is shorter
-                // than the parent number.
-                num = num.Replace(num.Substring(0, pnumber.Length), pnumber);
+                // 010203 into 030503. A number shorter than the parent number, such as the empty
+                // number of a button, is kept as it is.
+                if (num.Length >= pnumber.Length) num = pnumber + num.Substring(pnumber.Length);
                 sql += ",'" + num.Replace("'", "''") + "'";
                 sql += ",'" + newid.Replace("'", "''") + "'";
                 sql += ",'" + row["ModuleType"].ToString().Replace("'", "''") + "'";
@@ -341,9 +339,8 @@ namespace SystemDao
             {
                 string num = row["ModuleNumber"].ToString();
                 // Same prefix swap as in CopyDetail: old parent 01 and new parent 04 turn 0107
-                // into 0407, but every later "01" in the number is replaced too, and a number
-                // shorter than pnumber throws.
-                num = num.Replace(num.Substring(0, pnumber.Length), pnumber);
+                // into 0407, and a number shorter than pnumber is kept as it is.
+                if (num.Length >= pnumber.Length) num = pnumber + num.Substring(pnumber.Length);
                 sb.AppendLine(" UPDATE [MModule]");
                 sb.AppendLine(" SET [ModuleNumber] = '" + num.Replace("'", "''") + "'");
                 sb.AppendLine(" ,[UpdateTime]= getdate()");

@@ -206,7 +206,7 @@ namespace SystemDao
                     {
                         string level = "";
                         dtTree.Rows.Add(dr.ItemArray);
-                        BindChild(dtAll, ref dtTree, dr["GUID"].ToString(), ref level, perfix);
+                        BindChild(dtAll, ref dtTree, dr["GUID"].ToString(), level, perfix);
                     }
                 }
             }
@@ -222,7 +222,7 @@ namespace SystemDao
         /// <param name="parentID"></param>
         /// <param name="level"></param>
         /// <param name="perfix"></param>
-        private void BindChild(DataTable dtall, ref DataTable dtTree, string parentID, ref string level, string perfix = "--")
+        private void BindChild(DataTable dtall, ref DataTable dtTree, string parentID, string level, string perfix = "--")
         {
             DataView dv = new DataView(dtall);
             dv.RowFilter = "ParentID='" + parentID + "'";
@@ -234,7 +234,7 @@ namespace SystemDao
             {
                 dr["OrganizationName"] = level + dr["OrganizationName"].ToString();
                 dtTree.Rows.Add(dr.ItemArray);
-                BindChild(dtall, ref dtTree, dr["GUID"].ToString(), ref level, perfix);
+                BindChild(dtall, ref dtTree, dr["GUID"].ToString(), level, perfix);
             }
         }
 
