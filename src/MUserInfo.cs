@@ -181,8 +181,8 @@ namespace SystemDao
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
                 DataRow dr = ds.Tables[0].Rows[0];
-                num = dr["GUID"].ToString();
-                fullname = dr["UserName"].ToString();
+                num = dr["UserName"].ToString();
+                fullname = dr["UserFullName"].ToString();
             }
             return num + ":" + fullname;
         }

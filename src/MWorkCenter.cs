@@ -188,9 +188,9 @@ namespace SystemDao
             strSql.AppendLine(" , " + Param.GetSqlParam("WorkCenterName"));
             strSql.AppendLine(" , " + Param.GetSqlParam("WorkCenterNumber"));
             if (Param.Contains("CreateUser"))
-                strSql.AppendLine(" , [User] ");
+                strSql.AppendLine(" , " + Param.GetSqlParam("User"));
             if (Param.Contains("UpdateUser"))
-                strSql.AppendLine(" , [User] ");
+                strSql.AppendLine(" , " + Param.GetSqlParam("User"));
             strSql.AppendLine(" ) ");
 
             return strSql.ToString();
