@@ -40,7 +40,7 @@ namespace SqlServerStandIn
             }).ToList();
             List<string> statements = new List<string>();
             StringBuilder sb = new StringBuilder();
-            // One entry a open parenthesis: true where it is the one of a convert to text.
+            // One entry for each open parenthesis: true where it closes a convert to text.
             Stack<bool> parens = new Stack<bool>();
             Token prev = new Token { Kind = "space", Text = "" };
             for (int i = 0; i < tokens.Count; i++)
@@ -82,7 +82,7 @@ namespace SqlServerStandIn
                     bool number = prev.Upper == "WHEN" && Regex.IsMatch(text, "^'[0-9]+'$");
                     sb.Append(number ? text.Trim('\'') : text);
                 }
-                else if (t.Upper == "ISNULL" && Match(tokens, i, "ISNULL", "(") > 0) sb.Append("ifnull");
+                else if (Match(tokens, i, "ISNULL", "(") > 0) sb.Append("ifnull");
                 else if (t.Text == "(")
                 {
                     parens.Push(false);
