@@ -93,8 +93,9 @@ namespace SqlServerStandIn
                 else sb.Append(t.Text);
                 prev = t;
             }
-            statements.Add(sb.ToString());
-            return statements.Where(s => TokenPattern.Matches(s).Any(m => !m.Groups["space"].Success)).ToList();
+            // A batch of white space and comments alone has no statement.
+            if (prev.Text != "") statements.Add(sb.ToString());
+            return statements;
         }
 
         /// <summary>
