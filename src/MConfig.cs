@@ -55,10 +55,9 @@ namespace SystemDao
             sb.AppendLine(" FROM [dbo].[MConfig] ");
             sb.AppendLine(" where 1=1 ");
             if (Param.Contains("GUID")) sb.AppendLine(" and [GUID] = " + Param.GetSqlParam("GUID"));
-            // The name filter is a prefix match; the value filter excludes rows whose value equals
-            // the one given.
+            // The name and value filters are prefix matches.
             if (Param.Contains("LConfigName")) sb.AppendLine(" and [ConfigName] like N'" + Function.Quote(Param.GetParam("LConfigName")) + "%'");
-            if (Param.Contains("LConfigValue")) sb.AppendLine(" and [ConfigValue] <> " + Param.GetSqlParam("LConfigValue"));
+            if (Param.Contains("LConfigValue")) sb.AppendLine(" and [ConfigValue] like N'" + Function.Quote(Param.GetParam("LConfigValue")) + "%'");
             if (Param.Contains("SortColumn"))
             {
                 string sortType = Param.GetParam("SortType");

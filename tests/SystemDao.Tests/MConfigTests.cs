@@ -17,7 +17,7 @@ namespace SystemDao.Tests
             Assert.Equal(new[] { "O'Neill" }, Col(dao.GetList(" where [ConfigName] = 'Plant'").Tables[0], "ConfigValue"));
             DataTable mail = dao.GetList(P("LConfigName", "Mail", "SortColumn", "ConfigName", "SortType", "desc")).Tables[0];
             Assert.Equal(new[] { "MailPort", "MailHost" }, Col(mail, "ConfigName"));
-            Assert.Equal(new[] { "MailHost", "Plant" }, Col(dao.GetList(P("LConfigValue", "25", "SortColumn", "ConfigName")).Tables[0], "ConfigName"));
+            Assert.Equal(new[] { "MailHost" }, Col(dao.GetList(P("LConfigValue", "mail", "SortColumn", "ConfigName")).Tables[0], "ConfigName"));
 
             string port = (string)mail.Rows[0]["GUID"];
             Assert.Equal(1, dao.Update(P("GUID", port, "ConfigValue", "587", "UpdateUser", "admin")));
