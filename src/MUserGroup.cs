@@ -68,7 +68,7 @@ namespace SystemDao
                 stbSql.AppendLine(" and [dbo].[MUserGroup].[GUID] = " + Param.GetSqlParam("GUID"));
             
             if (Param.Contains("LUserFullName"))
-                stbSql.AppendLine(" and [GroupFullName] <> " + Param.GetSqlParam("LUserFullName"));   
+                stbSql.AppendLine(" and [GroupFullName] like " + Param.GetSqlParam("LUserFullName"));   
             return DBManager.ExecuteDataSet(stbSql.ToString());
         }
 

@@ -42,6 +42,7 @@ namespace SystemDao.Tests
             Assert.Equal(new[] { "Operators" }, Col(ds.Tables[0], "GroupFullName"));
             Assert.Equal(new[] { "u1", "u2" }, Col(ds.Tables[1], "UserID").OrderBy(u => u));
             Assert.Equal(new[] { operators }, Col(ds.Tables[1], "GroupID").Distinct());
+            Assert.Equal(new[] { operators }, Col(dao.GetList(P("LUserFullName", "Op%")).Tables[1], "GroupID").Distinct());
 
             Assert.Equal(1, dao.Update(P("GUID", operators, "GroupFullName", "Line operators", "UpdateUser", "admin")));
             Assert.Equal(1, dao.Delete(P("GUID", AddGroup("Guests"))));
