@@ -190,7 +190,7 @@ namespace SystemDao
         /// <returns></returns>
         public DataTable BuildTree(string perfix = "--")
         {
-            DataSet ds = GetList("");
+            DataSet ds = GetList(" and [ValidFlag]=1");
             DataTable dtAll = new DataTable();
             DataTable dtTree = new DataTable();
             if (ds != null && ds.Tables.Count > 0)
@@ -244,7 +244,7 @@ namespace SystemDao
         /// <param name="param"></param>
         public void CopyAdd(CommonData.WorkParameters param)
         {
-            DataSet dsAll = GetList("");
+            DataSet dsAll = GetList(" and [ValidFlag]=1");
 
             DataSet ds = GetList("and [GUID]=" + param.GetSqlParam("SGUID"));
             if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count>0)

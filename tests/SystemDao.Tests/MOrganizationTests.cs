@@ -59,12 +59,13 @@ namespace SystemDao.Tests
             MOrganization dao = new MOrganization(ConnStr);
             string plant = AddOrg(dao, "Plant", "");
             AddOrg(dao, "Line", AddOrg(dao, "Hall", plant));
+            dao.Delete(P("GUID", AddOrg(dao, "Closed", plant)));
             string copy = Guid.NewGuid().ToString();
 
             dao.CopyAdd(P("SGUID", plant, "GUID", copy, "ParentID", "", "CreateUserID", "admin"));
 
             DataTable all = dao.GetList("").Tables[0];
-            Assert.Equal(6, all.Rows.Cast<DataRow>().Select(r => r["GUID"]).Distinct().Count());
+            Assert.Equal(7, all.Rows.Cast<DataRow>().Select(r => r["GUID"]).Distinct().Count());
             DataRow hall = all.Select("OrganizationName='Hall' and ParentID='" + copy + "'").Single();
             Assert.Single(all.Select("OrganizationName='Line' and ParentID='" + hall["GUID"] + "'"));
             Assert.Equal(new[] { "Plant", "*Hall", "**Line", "Plant", "*Hall", "**Line" }, Col(dao.BuildTree("*"), "OrganizationName"));
