@@ -62,8 +62,9 @@ namespace SystemDao
             sb.AppendLine(" from ( ");
             sb.AppendLine(" \tSELECT   ");
             sb.AppendLine(" \ta.[ProcessName] ");
-            // max on VersionName compares text, so "9" ranks above "10".
-            sb.AppendLine(" \t,max(b.[VersionName]) as [VersionName] ");
+            // Versions are compared part by part as numbers (hierarchyid orders "/1/10/" after
+            // "/1/9/"), so "10" ranks above "9" and "1.10" above "1.9".
+            sb.AppendLine(" \t,(select top 1 e.[VersionName] from [MSoftWareUpdateConfig] as e where e.[ProcessName] = a.[ProcessName] and e.[EnableFlag] = '1' order by hierarchyid::Parse('/' + replace(nullif(e.[VersionName], ''), '.', '/') + '/') desc) as [VersionName] ");
             sb.AppendLine(" \tFROM (  ");
             sb.AppendLine(" \t    select  ");
             sb.AppendLine(" \t    distinct  ");
@@ -101,7 +102,7 @@ namespace SystemDao
             sb.AppendLine(" where ");
             sb.AppendLine(" 1=1 ");
             sb.AppendLine(sql);
-            sb.AppendLine(" order by [ProcessName] asc,[VersionName] desc ");
+            sb.AppendLine(" order by [ProcessName] asc,hierarchyid::Parse('/' + replace(nullif([VersionName], ''), '.', '/') + '/') desc ");
             return this.DBManager.ExecuteDataSet(sb.ToString());
         }
 

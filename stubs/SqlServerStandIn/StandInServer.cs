@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -38,6 +39,9 @@ namespace SqlServerStandIn
             db.Open();
             db.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fffffff", CultureInfo.InvariantCulture));
             db.CreateFunction("newid", () => Guid.NewGuid().ToString());
+            // A hierarchyid path such as /1/10/ as text that sorts as SQL Server orders the paths:
+            // each number with its sign bit flipped, as 20 digits, so a parent sorts before its children.
+            db.CreateFunction("hierarchyid", (string path) => path == null ? null : string.Concat(path.Trim('/').Split('/').Where(n => n != "").Select(n => ((ulong)long.Parse(n, CultureInfo.InvariantCulture) ^ 0x8000000000000000).ToString("D20"))));
             listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
         }

@@ -69,7 +69,13 @@ namespace SqlServerStandIn
                     i = next - 1;
                     continue;
                 }
-                if ((next = Match(tokens, i, "CONVERT", "(", "NVARCHAR", "(", "#", ")", ",")) > 0)
+                if ((next = Match(tokens, i, "HIERARCHYID", ":", ":", "PARSE")) > 0)
+                {
+                    // hierarchyid::Parse(x) becomes the stand-in's function hierarchyid(x).
+                    sb.Append("hierarchyid");
+                    i = next - 1;
+                }
+                else if ((next = Match(tokens, i, "CONVERT", "(", "NVARCHAR", "(", "#", ")", ",")) > 0)
                 {
                     sb.Append("cast(");
                     parens.Push(true);

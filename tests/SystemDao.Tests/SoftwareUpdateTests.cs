@@ -15,7 +15,7 @@ namespace SystemDao.Tests
         public void ConfigsAreListedGriddedByHighestEnabledVersionFilteredUpdatedAndDeleted()
         {
             MSoftWareUpdateConfig dao = new MSoftWareUpdateConfig(ConnStr);
-            foreach (string[] c in new[] { new[] { "Scanner.exe", "1.0", "1" }, new[] { "Scanner.exe", "1.2", "0" }, new[] { "Scanner.exe", "1.1", "1" }, new[] { "Printer.exe", "2.0", "1" }, new[] { "Label.exe", "3.0", "0" } })
+            foreach (string[] c in new[] { new[] { "Scanner.exe", "1.0", "1" }, new[] { "Scanner.exe", "1.2", "0" }, new[] { "Scanner.exe", "1.1", "1" }, new[] { "Printer.exe", "2.0", "1" }, new[] { "Printer.exe", "10.0", "1" }, new[] { "Label.exe", "3.0", "0" } })
             {
                 Assert.Equal(1, dao.Add(P("ProcessName", c[0], "VersionName", c[1], "EnableFlag", c[2], "SoftWareName", c[0].Replace(".exe", ""), "UpdatePackage", c[1] + ".zip", "DefaultInstallPath", "C:\\Apps", "CreateUser", "1", "User", "admin")));
             }
@@ -23,9 +23,9 @@ namespace SystemDao.Tests
             Assert.Equal(new[] { "Scanner Ver1.1" }, Col(dao.GetList(" where [VersionName] = '1.1'").Tables[0], "SoftWareNameText"));
             DataSet grid = dao.GetGridList("");
             Assert.Equal(new[] { "Printer.exe", "Scanner.exe" }, Col(grid.Tables[0], "ProcessName"));
-            Assert.Equal(new[] { "2.0", "1.1" }, Col(grid.Tables[0], "VersionName"));
-            Assert.Equal(new[] { "3.0", "2.0", "1.2", "1.1", "1.0" }, Col(grid.Tables[1], "VersionName"));
-            Assert.Equal(new[] { "否", "是", "否", "是", "是" }, Col(grid.Tables[1], "EnableFlagText"));
+            Assert.Equal(new[] { "10.0", "1.1" }, Col(grid.Tables[0], "VersionName"));
+            Assert.Equal(new[] { "3.0", "10.0", "2.0", "1.2", "1.1", "1.0" }, Col(grid.Tables[1], "VersionName"));
+            Assert.Equal(new[] { "否", "是", "是", "否", "是", "是" }, Col(grid.Tables[1], "EnableFlagText"));
             DataTable all = dao.GetList(" ").Tables[0];
             Assert.Equal(Guid(all, "VersionName='1.1'"), grid.Tables[0].Rows[1]["GUID"]);
             Assert.Equal(new[] { "1.1", "1.0" }, Col(dao.GetList(P("ProcessName", "Scanner.exe", "EnableFlag", "1", "SortColumn", "VersionName", "SortType", "desc")).Tables[0], "VersionName"));
@@ -33,8 +33,8 @@ namespace SystemDao.Tests
             Assert.Equal(1, dao.Update(P("GUID", Guid(all, "VersionName='1.2'"), "User", "admin", "EnableFlag", "1")));
             Assert.Equal(1, dao.Delete(P("GUID", Guid(all, "VersionName='2.0'"))));
             grid = dao.GetGridList(" and [ProcessName] <> 'Label.exe'");
-            Assert.Equal(new[] { "1.2" }, Col(grid.Tables[0], "VersionName"));
-            Assert.Equal(new[] { "1.2", "1.1", "1.0" }, Col(grid.Tables[1], "VersionName"));
+            Assert.Equal(new[] { "10.0", "1.2" }, Col(grid.Tables[0], "VersionName"));
+            Assert.Equal(new[] { "10.0", "1.2", "1.1", "1.0" }, Col(grid.Tables[1], "VersionName"));
         }
 
         [Fact]
