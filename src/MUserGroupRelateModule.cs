@@ -232,8 +232,7 @@ namespace SystemDao //数据层封装SystemDao
             if (Param.Contains("ParentNumber")) SQLText.AppendLine(" AND e.ModuleNumber=" + Param.GetSqlParam("ParentNumber"));
             
 
-            DataSet ds = DBManager.ExecuteDataSet(SQLText.ToString());
-            return ds;
+            return DBManager.ExecuteDataSet(SQLText.ToString());
         }
 
         #endregion
