@@ -323,7 +323,6 @@ namespace SystemDao
             sb.AppendLine(" WHERE  ");
             sb.AppendLine(" convert(nvarchar(40),[GUID]) =  " + Param.GetSqlParam("GUID"));
             DataSet ds = this.GetList("");
-            DataSet dss = this.GetList("WHERE [GUID]=" + Param.GetSqlParam("GUID"));
             CopyUpdateDetail(ds.Tables[0], Param.GetSqlParam("GUID").Replace("'", ""), Param.GetSqlParam("ModuleNumber").Replace("'", ""), ref sb, Param.GetSqlParam("UpdateUser").Replace("'", ""));
             this.DBManager.ExecuteNonQuery(sb.ToString());
         }
